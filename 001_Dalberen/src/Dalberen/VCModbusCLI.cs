@@ -3,12 +3,39 @@ using System.Runtime.InteropServices;
 namespace Dalberen
 {
     /// <summary>
-    /// The native pointer is never assigned here, so every call passes whatever _pWrapper holds,
-    /// including null.
+    /// The constructor creates the native connection object for the address and port; after
+    /// Dispose every call passes null.
     /// </summary>
     public class VCModbusCLI : IDisposable
     {
         private unsafe WVCModbus* _pWrapper;
+        public unsafe VCModbusCLI(string IPAddress, int Port)
+        {
+            _pWrapper = null;
+            WVCModbus* ptr = (WVCModbus*)Module1.@new(8uL);
+            bool flag = false;
+            try
+            {
+                if (ptr != null)
+                {
+                    _pWrapper = Module1.bbo(ptr, IPAddress, Port);
+                    flag = true;
+                }
+                else
+                {
+                    _pWrapper = null;
+                    flag = true;
+                }
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    Module1.delete(ptr, 8uL);
+                }
+            }
+            GC.KeepAlive(this);
+        }
         /// <summary>
         /// Releases the native object then clears the field so a second call sees null and skips
         /// the delete.

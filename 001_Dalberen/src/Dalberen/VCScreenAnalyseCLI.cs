@@ -55,6 +55,19 @@ namespace Dalberen
             _pWrapper = null;
             GC.KeepAlive(this);
         }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool init(string DNNPath)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcg(ptr, DNNPath);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
         /// <summary>
         /// Trigger calls are skipped without any signal when the native object is gone.
         /// </summary>
@@ -73,6 +86,48 @@ namespace Dalberen
             {
                 Module1.bck(ptr);
             }
+        }
+        public static string[] deviceGetAvailableTypes()
+        {
+            return Module1.bcl();
+        }
+        public static string[] deviceGetConnected(string DeviceType)
+        {
+            return Module1.bcm(DeviceType);
+        }
+        public static VCDeviceParameterCLI[] deviceGetAvailableStartParameters(string DeviceType, string ConnectedDevice)
+        {
+            return Module1.bcn(DeviceType, ConnectedDevice);
+        }
+        public static VCDeviceParameterCLI[] deviceGetAvailableParameters(string DeviceType, string ConnectedDevice)
+        {
+            return Module1.bco(DeviceType, ConnectedDevice);
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool deviceInit(string DeviceType, string ConnectedDevice, VCDeviceParameterCLI[] StartParameters)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcp(ptr, DeviceType, ConnectedDevice, StartParameters);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool deviceSetParameters(VCDeviceParameterCLI[] Parameters)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcq(ptr, Parameters);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool deviceOpen()
@@ -140,6 +195,58 @@ namespace Dalberen
             return false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool screenAdd(string ScreenName, string ImagePath)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcw(ptr, ScreenName, ImagePath);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool screenRemove(string ScreenName)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcx(ptr, ScreenName);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool screenSetActive(string ScreenName)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcy(ptr, ScreenName);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool viewportAdd(int ViewportId, string ViewportName, PointF[] RelCorners, Size ViewportSize)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bcz(ptr, ViewportId, ViewportName, RelCorners, ViewportSize.Width, ViewportSize.Height);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool viewportRemove(int ViewportId)
         {
             WVCScreenAnalyse* ptr = _pWrapper;
@@ -166,6 +273,19 @@ namespace Dalberen
             return false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool roiAdd(int ROIId, string ROIName, PointF[] RelCorners, int ViewportId)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bdc(ptr, ROIId, ROIName, RelCorners, ViewportId);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool roiRemove(int ROIId)
         {
             WVCScreenAnalyse* ptr = _pWrapper;
@@ -177,6 +297,30 @@ namespace Dalberen
             }
             GC.KeepAlive(this);
             return false;
+        }
+        public unsafe int roiNameToId(string ROIName)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                int result = Module1.bde(ptr, ROIName);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return -1;
+        }
+        public unsafe string roiReadText(int ROIId)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                string result = Module1.bdf(ptr, ROIId);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return null;
         }
         /// <summary>
         /// Returns 0.0 after destroy, which is indistinguishable from a genuine zero reading.
@@ -208,6 +352,54 @@ namespace Dalberen
             GC.KeepAlive(this);
             return 0;
         }
+        public unsafe string roiRead2DCode(int ROIId)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                string result = Module1.bdi(ptr, ROIId);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return null;
+        }
+        public unsafe int[] roiReadColor(int ROIId, int ColorSpace, int Methode)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                int[] result = Module1.bdj(ptr, ROIId, ColorSpace, Methode);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return null;
+        }
+        public unsafe int roiIsColorSet(int ROIId, int[][] Colors, int ColorSpace, int Methode, double Threshold)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                int result = Module1.bdk(ptr, ROIId, Colors, ColorSpace, Methode, Threshold);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return 0;
+        }
+        public unsafe int roiIsBlinking(string ProcName, int ROIId, int TimeSpan, double BlinkRatio, double BlinkRatioThresh, int[][] Colors, int ColorSpace, int Methode)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                int result = Module1.bdl(ptr, ProcName, ROIId, TimeSpan, BlinkRatio, BlinkRatioThresh, Colors, ColorSpace, Methode);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return 0;
+        }
         /// <summary>
         /// No-op without a native object; no result is reported either way.
         /// </summary>
@@ -229,6 +421,44 @@ namespace Dalberen
             }
             GC.KeepAlive(this);
         }
+        public unsafe string textCompare(string Str1, string[] StringList, int Threshold)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                string result = Module1.bdo(ptr, Str1, StringList, Threshold);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return null;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool textIs(string Str1, string Str2, int Threshold)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bdp(ptr, Str1, Str2, Threshold);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool textContains(string Str1, string Str2, int Threshold)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bdq(ptr, Str1, Str2, Threshold);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool debugShowCaptured(int MaxSize, [MarshalAs(UnmanagedType.U1)] bool DrawInfo)
         {
@@ -249,6 +479,19 @@ namespace Dalberen
             if (ptr != null)
             {
                 bool result = Module1.bds(ptr, ROIId);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool debugShowBlinkingInfo(string ProcName, int Size)
+        {
+            WVCScreenAnalyse* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bdt(ptr, ProcName, Size);
                 GC.KeepAlive(this);
                 return result;
             }

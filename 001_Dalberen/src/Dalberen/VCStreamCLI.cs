@@ -68,6 +68,19 @@ namespace Dalberen
             return VCScreenAnalyseCLI.deviceGetAvailableParameters(DeviceType, ConnectedDevice);
         }
         [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool init(string DeviceType, string ConnectedDevice, VCDeviceParameterCLI[] StartParameters)
+        {
+            WVCStream* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bdz(ptr, DeviceType, ConnectedDevice, StartParameters);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool destroy()
         {
             WVCStream* ptr = _pWrapper;
@@ -81,12 +94,51 @@ namespace Dalberen
             return false;
         }
         [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool start(string MulticastAddress, int Port)
+        {
+            WVCStream* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.beb(ptr, MulticastAddress, Port);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool stop()
         {
             WVCStream* ptr = _pWrapper;
             if (ptr != null)
             {
                 bool result = Module1.bec(ptr);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool isStarted(string DeviceType, string ConnectedDevice)
+        {
+            WVCStream* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bed(ptr, DeviceType, ConnectedDevice);
+                GC.KeepAlive(this);
+                return result;
+            }
+            GC.KeepAlive(this);
+            return false;
+        }
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool setParameters(VCDeviceParameterCLI[] Parameters)
+        {
+            WVCStream* ptr = _pWrapper;
+            if (ptr != null)
+            {
+                bool result = Module1.bee(ptr, Parameters);
                 GC.KeepAlive(this);
                 return result;
             }

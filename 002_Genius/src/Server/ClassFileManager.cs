@@ -36,11 +36,11 @@ namespace Server
         /// These paths are fixed when the instance is created from Settings.Default.working_dir.
         /// Later changes to that setting are not picked up.
         /// </summary>
-        public string PathDownload { get; private set; } = Settings.Default.working_dir + @"\Download";
-        public string PathProject { get; private set; } = Settings.Default.working_dir + @"\project";
-        public string PathLicenceFile { get; private set; } = Settings.Default.working_dir + @"\project\licence\licence.xml";
-        public string PathScriptFile { get; private set; } = Settings.Default.working_dir + @"\project\scripts\dalberen_main.osf";
-        private string _fileConfig = Settings.Default.working_dir + @"\Config\config.xml";
+        public string PathDownload { get; private set; } = Settings.Default.working_dir + @"/Download";
+        public string PathProject { get; private set; } = Settings.Default.working_dir + @"/project";
+        public string PathLicenceFile { get; private set; } = Settings.Default.working_dir + @"/project/licence/licence.xml";
+        public string PathScriptFile { get; private set; } = Settings.Default.working_dir + @"/project/scripts/dalberen_main.osf";
+        private string _fileConfig = Settings.Default.working_dir + @"/Config/config.xml";
 
         public string strRoot { get; private set; } = "./";
         public string strProject { get; private set; } = "project";
@@ -150,16 +150,16 @@ namespace Server
         /// </summary>
         public void CopyConfig()
         {
-            System.IO.Directory.CreateDirectory(Settings.Default.working_dir + @"\Config");
+            System.IO.Directory.CreateDirectory(Settings.Default.working_dir + @"/Config");
             for (int i = 0; i < 5; i++) // try 5 times
             {
-                if (!File.Exists(Settings.Default.working_dir + @"\Config\config.xml"))
+                if (!File.Exists(Settings.Default.working_dir + @"/Config/config.xml"))
                 {
                     Thread.Sleep(500);
                     Console.WriteLine("ClassFileManager::CopyConfigt: Try copy....");
                     try
                     {
-                        File.Copy(@"Config\config.xml", Settings.Default.working_dir + @"\Config\config.xml", true);
+                        File.Copy(@"Config/config.xml", Settings.Default.working_dir + @"/Config/config.xml", true);
                     }
                     catch (Exception ex)
                     {
@@ -428,7 +428,7 @@ namespace Server
 
                 if (!String.IsNullOrWhiteSpace(path))
                 {
-                    _saveByteFile = $"{path}\\{myString}";
+                    _saveByteFile = $"{path}/{myString}";
                     File.WriteAllBytes(_saveByteFile, fileBuffer);
                 }
                 else

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Xml.Serialization;
 using Genius;
 using Genius.TCP;
 using Dalberen;
@@ -210,6 +211,38 @@ namespace Server
             {
                 ClassLogger.Instance.OutputConsoleAndFile("ClassServerWorkflowManager.GetPCInfos", 891, ConsoleColor.Red, e, true);
             }
+        }
+
+        /// <summary>
+        /// Sets LicenceOK from the licence file, decrypted with Crypt_key: the licence must be
+        /// activ and, while Is_expiration, its expiration_date not past. A missing file or one that
+        /// does not decrypt or read leaves it false.
+        /// </summary>
+        public bool CheckLicence()
+        {
+            bool ok = false;
+            try
+            {
+                if (File.Exists(ClassFileManager.Instance.PathLicenceFile))
+                {
+                    string xml = ClassCrypto.Instance.DecryptAsSting(ClassFileManager.Instance.PathLicenceFile, Crypt_key);
+                    if (xml != null)
+                    {
+                        ClassLicence licence = (ClassLicence)new XmlSerializer(typeof(ClassLicence)).Deserialize(new StringReader(xml));
+                        ok = licence.activ && (!Is_expiration || licence.expiration_date >= DateTime.Now);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                ClassLogger.Instance.OutputConsoleAndFile("ClassServerWorkflowManager.CheckLicence", 891, ConsoleColor.Red, e, true);
+            }
+            if (ok != LicenceOK)
+            {
+                ClassLogger.Instance.OutputConsoleAndFile("[WFM][INFO] Licence OK -> " + ok, 888, ok ? ConsoleColor.Green : ConsoleColor.Red, true);
+            }
+            LicenceOK = ok;
+            return ok;
         }
 
         /// <summary>
@@ -983,7 +1016,7 @@ namespace Server
                 List<ClassTCPStructureJSON_TF_DevicesParameter> _paraList = new List<ClassTCPStructureJSON_TF_DevicesParameter>();
                 // These are the runtime parameters. GetDeviceParameterStart returns the start
                 // parameters instead.
-                List <VCDeviceParameterCLI> _deviceParameters = VCStreamCLI.deviceGetAvailableParameters(DevType, DevConnected);
+                VCDeviceParameterCLI[] _deviceParameters = VCStreamCLI.deviceGetAvailableParameters(DevType, DevConnected);
 
                 foreach (VCDeviceParameterCLI para in _deviceParameters)
                 {
@@ -1010,7 +1043,7 @@ namespace Server
             try
             {
                 List<ClassTCPStructureJSON_TF_DevicesParameter> _paraList = new List<ClassTCPStructureJSON_TF_DevicesParameter>();
-                List<VCDeviceParameterCLI> _deviceParameters = VCStreamCLI.deviceGetAvailableStartParameters(DevType, DevConnected);
+                VCDeviceParameterCLI[] _deviceParameters = VCStreamCLI.deviceGetAvailableStartParameters(DevType, DevConnected);
 
                 foreach (VCDeviceParameterCLI para in _deviceParameters)
                 {
@@ -1138,9 +1171,8 @@ namespace Server
                 DeviceAvailableTypes = GetDeviceAvailableTypes();
 
 
-                // The file lives in the working directory, joined with a Windows backslash
-                // separator.
-                string fp = Settings.Default.working_dir + "\\Info_Devices.txt";
+                // The file lives in the working directory.
+                string fp = Settings.Default.working_dir + "/Info_Devices.txt";
 
                 // Any earlier inventory is deleted first, so the file only holds the current scan.
                 if (File.Exists(fp))

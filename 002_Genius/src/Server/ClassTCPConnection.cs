@@ -188,6 +188,11 @@ namespace Server
                 if (con._sck != null && con._sck.Connected)
                 {
                     int r = con._sck.EndReceive(Result);
+                    if (r == 0)
+                    {
+                        // zero bytes: the peer closed the connection
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    }
                     if (r > 0)
                     {
                         byte[] recData = new byte[r];

@@ -235,7 +235,7 @@ namespace Server.TCP
                     switch (typ)
                     {
                         // (1) => test
-                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.TestJSONObject:
+                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.PcInfo:
                             foreach (PropertyDescriptor descriptor in TypeDescriptor.GetProperties(TranfJson))
                             {
                                 string name = descriptor.Name;
@@ -249,7 +249,7 @@ namespace Server.TCP
                                 Console.WriteLine("Client JSONt TranferJSONObj-> {0} = {1}", name, value);
                             }
                             break;
-                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.SingleDevice:
+                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.IOSingle:
                             _ProcessGetParameterFromTyp(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
                         case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.Devices:
@@ -276,7 +276,7 @@ namespace Server.TCP
                         case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.StreamParameterSet:
                             _ProcessStreamParametersSet(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
-                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.StreamIsStarted:
+                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.StreamIsSarted:
                             _ProcessStreamIsStarted(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
                         case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.DeviceParameterGet:
@@ -288,13 +288,13 @@ namespace Server.TCP
                         case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.DeviceParameterStartGet:
                             _ProcessDeviceParameterStartGet(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
-                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.ServerCommandType:
+                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.CommandServer:
                             _ProcessServerCommandJSON(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
                         case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.Message:
                             _ProcessMessage(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
-                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.LUAFunctions:
+                        case (int)ClassTCPPacketTypeJSON.PacketTypeJSON.GetLUAFunctions:
                             _ProcessGetLUAFunctions(Response, TranfJson, Connection, classTCPDalberenServer);
                             break;
                         default:
