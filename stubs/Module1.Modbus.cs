@@ -1,6 +1,6 @@
 // Stand-in for Module1, the native C++ half of the Dalberen C++/CLI assembly (see Module1.cs).
 // This file: the Modbus TCP object behind VCModbusCLI, doing real Modbus TCP through Debian's
-// libmodbus (libmodbus.so.5). Floats take two holding registers in ABCD order.
+// libmodbus (libmodbus.so.5). Floats take two holding registers, high word first (ABCD).
 using System;
 using System.Runtime.InteropServices;
 
@@ -17,8 +17,6 @@ internal static unsafe partial class Module1
     [DllImport(_libModbus)] private static extern int modbus_write_bit(IntPtr Ctx, int Address, int Status);
     [DllImport(_libModbus)] private static extern int modbus_write_register(IntPtr Ctx, int Address, ushort Value);
     [DllImport(_libModbus)] private static extern int modbus_write_registers(IntPtr Ctx, int Address, int Count, ushort* Src);
-    [DllImport(_libModbus)] private static extern float modbus_get_float_abcd(ushort* Src);
-    [DllImport(_libModbus)] private static extern void modbus_set_float_abcd(float Value, ushort* Dest);
 
     /// <summary>
     /// One libmodbus context; the lock keeps calls from several threads apart.
@@ -119,7 +117,7 @@ internal static unsafe partial class Module1
         ushort* registers = stackalloc ushort[2];
         lock (state)
         {
-            return modbus_read_registers(state.Ctx, Address, 2, registers) == 2 ? modbus_get_float_abcd(registers) : DefaultValue;
+            return modbus_read_registers(state.Ctx, Address, 2, registers) == 2 ? BitConverter.Int32BitsToSingle((registers[0] << 16) | registers[1]) : DefaultValue;
         }
     }
 
@@ -152,8 +150,8 @@ internal static unsafe partial class Module1
         ModbusState state = _modbus(Ptr);
         if (state != null)
         {
-            ushort* registers = stackalloc ushort[2];
-            modbus_set_float_abcd(Value, registers);
+            int bits = BitConverter.SingleToInt32Bits(Value);
+            ushort* registers = stackalloc ushort[] { (ushort)(bits >> 16), (ushort)bits };
             lock (state)
             {
                 modbus_write_registers(state.Ctx, Address, 2, registers);

@@ -49,7 +49,7 @@ namespace Server.IO
                 {
                     return null;
                 }
-                using (MailMessage mail = new MailMessage(_parameters["From"], _parameters["To"], Params[0], String.Join(Environment.NewLine, Params, 1, Params.Length - 1)))
+                using (MailMessage mail = new MailMessage(_parameters["From"], _parameters["To"], Params[0], String.Join("\r\n", Params, 1, Params.Length - 1)))
                 {
                     _smtp.Send(mail);
                 }

@@ -1,0 +1,68 @@
+using System.Runtime.CompilerServices;
+using Server;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The server's singletons fix their paths from the working folder when first used, so every
+    /// test of this process shares one new, empty working folder.
+    /// </summary>
+    static class Setup
+    {
+        public static readonly string WorkingDir = Path.Combine(Path.GetTempPath(), "dalberen-tests-" + Guid.NewGuid().ToString("N"));
+        private static bool _started = false;
+
+        [ModuleInitializer]
+        internal static void Init()
+        {
+            Directory.CreateDirectory(WorkingDir);
+            Settings.Default.working_dir = WorkingDir;
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Directory.Delete(WorkingDir, true);
+        }
+
+        /// <summary>
+        /// The program's own start-up, step 1.
+        /// </summary>
+        public static void StartServer()
+        {
+            lock (WorkingDir)
+            {
+                if (!_started)
+                {
+                    ClassFileManager.Instance.Init();
+                    if (!ClassFileManager.Instance.FileSettingsExist())
+                    {
+                        ClassFileManager.Instance.CopyConfig();
+                    }
+                    ClassServerWorkflowManager.Instance.Init();
+                    _started = true;
+                }
+            }
+        }
+
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public static bool WaitFor(Func<bool> Condition, int TimeoutMS = 5000)
+        {
+            for (int waited = 0; waited < TimeoutMS; waited += 25)
+            {
+                if (Condition())
+                {
+                    return true;
+                }
+                Thread.Sleep(25);
+            }
+            return Condition();
+        }
+    }
+}
