@@ -39,7 +39,7 @@ namespace Tests
                     new Thread(() => _serve(client.GetStream())) { IsBackground = true }.Start();
                 }
             }
-            catch (SocketException)
+            catch (Exception)
             {
             }
         }

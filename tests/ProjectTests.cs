@@ -11,28 +11,15 @@ namespace Tests
     /// Project upload, the script commands, and the project's script as the start runs it once the
     /// licence lets it.
     /// </summary>
-    public class ProjectTests : IDisposable
+    public class ProjectTests : ServerConnection
     {
-        private readonly Server.TCP.ClassTCPDalberenServer _server = new Server.TCP.ClassTCPDalberenServer();
-        private readonly JsonClient _client;
         private readonly ClassServerWorkflowManager _workflow = ClassServerWorkflowManager.Instance;
         private readonly ClassFileManager _files = ClassFileManager.Instance;
 
-        public ProjectTests()
-        {
-            Setup.StartServer();
-            int port = Setup.FreePort();
-            _server.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
-            _server.start();
-            _client = new JsonClient(port);
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             _workflow.ScriptManagerDestroy();
-            _client.Dispose();
-            _server.stop();
-            _server.destroy();
+            base.Dispose();
         }
 
         private bool _scriptStart(string Script)
@@ -61,9 +48,8 @@ namespace Tests
                 Assert.Equal(PT.FileTransferInfo, answer.Type);
                 Assert.True(((ClassTCPStructureJSON_TF_FileTransferInfo)answer.TranferJSONObj).TransferSuccessful);
                 Assert.Equal(File.ReadAllBytes(zip), File.ReadAllBytes(Path.Combine(_files.PathDownload, Path.GetFileName(zip))));
-                Assert.True(Setup.WaitFor(() => File.Exists(_files.PathScriptFile)));
-                Assert.Equal("function dalberen_init() end", File.ReadAllText(_files.PathScriptFile));
-                Assert.False(File.Exists(Path.Combine(_files.PathProject, "old.txt")));
+                Assert.True(Setup.WaitFor(() => !File.Exists(Path.Combine(_files.PathProject, "old.txt")) && File.Exists(_files.PathScriptFile)
+                    && File.ReadAllText(_files.PathScriptFile) == "function dalberen_init() end"));
             }
             finally
             {

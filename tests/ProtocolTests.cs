@@ -10,28 +10,10 @@ namespace Tests
     /// <summary>
     /// The JSON protocol over a real socket to the server that the program starts.
     /// </summary>
-    public class ProtocolTests : IDisposable
+    public class ProtocolTests : ServerConnection
     {
-        private readonly Server.TCP.ClassTCPDalberenServer _server = new Server.TCP.ClassTCPDalberenServer();
-        private readonly JsonClient _client;
         private const string _type = "Virtual Camera";
         private const string _device = "Virtual Camera 0";
-
-        public ProtocolTests()
-        {
-            Setup.StartServer();
-            int port = Setup.FreePort();
-            _server.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
-            _server.start();
-            _client = new JsonClient(port);
-        }
-
-        public void Dispose()
-        {
-            _client.Dispose();
-            _server.stop();
-            _server.destroy();
-        }
 
         private static ClassTCPStructureJSON_TF_DevicesParameter _param(string Name, string Value)
         {

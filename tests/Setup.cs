@@ -65,4 +65,29 @@ namespace Tests
             return Condition();
         }
     }
+
+    /// <summary>
+    /// The protocol server that the program starts, on a free port, with a JSON client on it.
+    /// </summary>
+    public abstract class ServerConnection : IDisposable
+    {
+        protected readonly Server.TCP.ClassTCPDalberenServer _server = new Server.TCP.ClassTCPDalberenServer();
+        internal readonly JsonClient _client;
+
+        protected ServerConnection()
+        {
+            Setup.StartServer();
+            int port = Setup.FreePort();
+            _server.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
+            _server.start();
+            _client = new JsonClient(port);
+        }
+
+        public virtual void Dispose()
+        {
+            _client.Dispose();
+            _server.stop();
+            _server.destroy();
+        }
+    }
 }

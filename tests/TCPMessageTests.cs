@@ -40,27 +40,40 @@ namespace Tests
         }
 
         [Fact]
-        public void ClientReconnectsOnceTheServerComesUp()
+        public void ClientReconnectsWhileThereIsNoConnectionAndClosesAreSeen()
         {
             int port = Setup.FreePort();
             ClassTCPGeniusClient client = new ClassTCPGeniusClient();
-            ClassTCPDalberenServer server = new ClassTCPDalberenServer();
+            ClassTCPDalberenServer first = new ClassTCPDalberenServer();
+            ClassTCPDalberenServer second = new ClassTCPDalberenServer();
             client.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port, true);
             try
             {
                 Assert.False(client.start());
                 Assert.False(client.waitForConnect(100));
-                server.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
-                server.start();
+                first.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
+                first.start();
                 Assert.True(client.waitForConnect(5000));
-                Assert.True(Setup.WaitFor(() => server.getConnections().Length == 1));
+                Assert.True(client.sendString("Wurst", (type, msg) => ClassTCPPackets.parseMsg(msg) == "Hui!"));
+                first.stop();
+                first.destroy();
+                Assert.True(Setup.WaitFor(() => client.getConnection() == null));
+
+                second.init(ClassTCPIPAddress.getIPAddress("127.0.0.1"), port);
+                second.start();
+                Assert.True(client.waitForConnect(5000));
+                Assert.True(client.sendString("Wurst", (type, msg) => ClassTCPPackets.parseMsg(msg) == "Hui!"));
+                Assert.Single(second.getConnections());
+                client.stop();
+                client.destroy();
+                Assert.True(Setup.WaitFor(() => second.getConnections().Length == 0));
             }
             finally
             {
                 client.stop();
                 client.destroy();
-                server.stop();
-                server.destroy();
+                second.stop();
+                second.destroy();
             }
         }
     }

@@ -185,12 +185,12 @@ namespace Server
             try
             {
                 ClassTCPConnection con = (ClassTCPConnection)Result.AsyncState;
-                if (con._sck != null && con._sck.Connected)
+                // A close by the peer shows in EndReceive: it throws or gives zero bytes.
+                if (con._sck != null)
                 {
                     int r = con._sck.EndReceive(Result);
                     if (r == 0)
                     {
-                        // zero bytes: the peer closed the connection
                         throw new SocketException((int)SocketError.ConnectionReset);
                     }
                     if (r > 0)
@@ -272,7 +272,8 @@ namespace Server
                 Console.WriteLine("ClassTCPConnection::_readCallback: Name:" + _name + " Connection was closed!");
                 if(_observer != null)
                 {
-                    _observer.onEventConnectionClosed(this);
+                    // not on this connection's thread, which the close handler stops and joins
+                    ThreadPool.QueueUserWorkItem((state) => _observer.onEventConnectionClosed(this));
                 }
                 
             }

@@ -11,9 +11,6 @@ namespace Server
         private List<Func<char, byte[], bool>> _waitConditions = new List<Func<char, byte[], bool>>();
         private bool _waitForCondition(Func<char, byte[], bool> Cond, int TimeoutMS)
         {
-            _mtxWaitCond.WaitOne();
-            _waitConditions.Add(Cond);
-            _mtxWaitCond.ReleaseMutex();
             int stepMS = 25;
             int loops = TimeoutMS / stepMS;
 
@@ -99,6 +96,10 @@ namespace Server
                 return con.send(bytes, (char)ClassTCPConnection.MSG_TYPE.STRING, false);
             } else
             {
+                // registered before sending, so that an answer arriving at once is not missed
+                _mtxWaitCond.WaitOne();
+                _waitConditions.Add(WaitContidtion);
+                _mtxWaitCond.ReleaseMutex();
                 return con.send(bytes, (char)ClassTCPConnection.MSG_TYPE.STRING, false) && _waitForCondition(WaitContidtion, 10000);
             }
         }
