@@ -22,7 +22,6 @@ internal static unsafe partial class Module1
 
     private class ScreenAnalyseState
     {
-        public bool EngineReady;
         public string Device;
         public bool Opened;
         public bool Started;
@@ -34,7 +33,6 @@ internal static unsafe partial class Module1
 
     private class ScreenState
     {
-        public string ImagePath;
         public Dictionary<int, string> Viewports = new Dictionary<int, string>();
         public Dictionary<int, string> ROIs = new Dictionary<int, string>();
     }
@@ -44,8 +42,6 @@ internal static unsafe partial class Module1
         public string DeviceType;
         public string Device;
         public bool Started;
-        public string MulticastAddress;
-        public int Port;
     }
 
     private static VCDeviceParameterCLI _parameter(string Name, string Value)
@@ -136,13 +132,7 @@ internal static unsafe partial class Module1
 
     public static bool bcg(WVCScreenAnalyse* Ptr, string DNNPath)
     {
-        ScreenAnalyseState s = _state<ScreenAnalyseState>(Ptr);
-        if (s == null || DNNPath == null)
-        {
-            return false;
-        }
-        s.EngineReady = true;
-        return true;
+        return _state<ScreenAnalyseState>(Ptr) != null && DNNPath != null;
     }
 
     public static bool bci(WVCScreenAnalyse* Ptr)
@@ -269,7 +259,7 @@ internal static unsafe partial class Module1
         {
             return false;
         }
-        s.Screens[ScreenName] = new ScreenState { ImagePath = ImagePath };
+        s.Screens[ScreenName] = new ScreenState();
         return true;
     }
 
@@ -554,8 +544,6 @@ internal static unsafe partial class Module1
         {
             return false;
         }
-        s.MulticastAddress = MulticastAddress;
-        s.Port = Port;
         s.Started = true;
         return true;
     }

@@ -52,17 +52,26 @@ namespace Tests
             return port;
         }
 
+        /// <summary>
+        /// A file that the server is still writing counts as not there yet.
+        /// </summary>
         public static bool WaitFor(Func<bool> Condition, int TimeoutMS = 5000)
         {
-            for (int waited = 0; waited < TimeoutMS; waited += 25)
+            for (int waited = 0; waited <= TimeoutMS; waited += 25)
             {
-                if (Condition())
+                try
                 {
-                    return true;
+                    if (Condition())
+                    {
+                        return true;
+                    }
+                }
+                catch (IOException)
+                {
                 }
                 Thread.Sleep(25);
             }
-            return Condition();
+            return false;
         }
     }
 

@@ -25,8 +25,7 @@ namespace Tests
                 Assert.True(client.start());
                 Assert.True(client.sendString("Wurst", (type, msg) => ClassTCPPackets.parseMsg(msg) == "Brotsalat!"));
                 Assert.True(client.sendFile(source));
-                Assert.True(Setup.WaitFor(() => File.Exists(arrived) && new FileInfo(arrived).Length == data.Length));
-                Assert.Equal(data, File.ReadAllBytes(arrived));
+                Assert.True(Setup.WaitFor(() => File.Exists(arrived) && File.ReadAllBytes(arrived).SequenceEqual(data)));
             }
             finally
             {
