@@ -49,6 +49,9 @@ namespace Tests
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamInitAndStart, stream).TranferJSONObj).StreamInitAndStartOK);
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamIsSarted, stream).TranferJSONObj).StreamIsStarted);
 
+            stream.ListDevicePara = new List<ClassTCPStructureJSON_TF_DevicesParameter> { _param("Exposure", "72") };
+            Assert.NotNull(_client.Request(PT.StreamParameterSet, stream).TranferJSONObj);
+            Assert.Contains(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.DeviceParameterGet, stream).TranferJSONObj).ListDevicePara, p => p.ParaName == "Exposure" && p.ParaValue == "72");
             stream.ListDevicePara = new List<ClassTCPStructureJSON_TF_DevicesParameter> { _param("Contrast", "80") };
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.DeviceParameterSet, stream).TranferJSONObj).DeviceParameterSetOK);
             ClassTCPStructureJSON_TF_Devices read = (ClassTCPStructureJSON_TF_Devices)_client.Request(PT.DeviceParameterGet, stream).TranferJSONObj;

@@ -271,6 +271,10 @@ namespace Genius.TCP
                             tranferJSONObj = JsonConvert.DeserializeObject<ClassTCPStructureJSON_TF_Devices>(classJsonResult.TranferJSONObj.ToString());
                             break;
 
+                        case ClassTCPPacketTypeJSON.PacketTypeJSON.StreamParameterSet:
+                            tranferJSONObj = JsonConvert.DeserializeObject<ClassTCPStructureJSON_TF_Devices>(classJsonResult.TranferJSONObj.ToString());
+                            break;
+
                         case ClassTCPPacketTypeJSON.PacketTypeJSON.CommandServer:
                             // This JSON structure is used by too many commands, therefore this separated function.
                             tranferJSONObj = _processServerCommad(classJsonResult);
