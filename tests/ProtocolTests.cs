@@ -50,7 +50,7 @@ namespace Tests
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamIsSarted, stream).TranferJSONObj).StreamIsStarted);
 
             stream.ListDevicePara = new List<ClassTCPStructureJSON_TF_DevicesParameter> { _param("Exposure", "72") };
-            Assert.NotNull(_client.Request(PT.StreamParameterSet, stream).TranferJSONObj);
+            Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamParameterSet, stream).TranferJSONObj).StreamParameterSetOK);
             Assert.Contains(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.DeviceParameterGet, stream).TranferJSONObj).ListDevicePara, p => p.ParaName == "Exposure" && p.ParaValue == "72");
             stream.ListDevicePara = new List<ClassTCPStructureJSON_TF_DevicesParameter> { _param("Contrast", "80") };
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.DeviceParameterSet, stream).TranferJSONObj).DeviceParameterSetOK);

@@ -898,8 +898,7 @@ namespace Server
         }
 
         /// <summary>
-        /// A null or empty list passes null to setParameters. The return value stays false even
-        /// when the parameters were handed to the stream.
+        /// A null or empty list passes null to setParameters.
         /// </summary>
         public bool StreamParametersSet(List<ClassTCPStructureJSON_TF_DevicesParameter> StreamParaList)
         {
@@ -935,7 +934,7 @@ namespace Server
                         }
                     }
 
-                    _vcstreamCLI.setParameters(_deviceParameters);
+                    _ret = _vcstreamCLI.setParameters(_deviceParameters);
                 }
 
                 else
