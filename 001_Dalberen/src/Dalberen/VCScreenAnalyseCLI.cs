@@ -39,16 +39,16 @@ namespace Dalberen
         }
         /// <summary>
         /// Stops and closes the device before destroying it, so the native side is shut down in
-        /// order. The first three calls receive the pointer even when it is null.
+        /// order. Nothing is called once the pointer is null.
         /// </summary>
         public unsafe void destroy()
         {
-            Module1.bct(_pWrapper);
-            Module1.bcu(_pWrapper);
-            Module1.bci(_pWrapper);
             WVCScreenAnalyse* ptr = _pWrapper;
             if (ptr != null)
             {
+                Module1.bct(ptr);
+                Module1.bcu(ptr);
+                Module1.bci(ptr);
                 Module1.bcf(ptr);
                 Module1.delete(ptr, 8uL);
             }
@@ -523,10 +523,14 @@ namespace Dalberen
             return false;
         }
         /// <summary>
-        /// Empty, so Dispose frees nothing; native resources go only through destroy().
+        /// Frees the native object and its device through destroy().
         /// </summary>
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
         {
+            if (A_0)
+            {
+                destroy();
+            }
         }
         public void Dispose()
         {
