@@ -50,11 +50,13 @@ namespace Genius
 
 					using (var ms = new MemoryStream())
 					{
-						var cs = new CryptoStream(ms, provider.CreateEncryptor(), CryptoStreamMode.Write);
-						cs.Write(content, 0, content.Length);
-						cs.FlushFinalBlock();
+						using (var cs = new CryptoStream(ms, provider.CreateEncryptor(), CryptoStreamMode.Write))
+						{
+							cs.Write(content, 0, content.Length);
+							cs.FlushFinalBlock();
 
-						File.WriteAllBytes(filePath, ms.ToArray());
+							File.WriteAllBytes(filePath, ms.ToArray());
+						}
 					}
 				}
 			}
@@ -84,11 +86,13 @@ namespace Genius
 
 					using (var ms = new MemoryStream())
 					{
-						var cs = new CryptoStream(ms, provider.CreateDecryptor(), CryptoStreamMode.Write);
-						cs.Write(content, 0, content.Length);
-						cs.FlushFinalBlock();
+						using (var cs = new CryptoStream(ms, provider.CreateDecryptor(), CryptoStreamMode.Write))
+						{
+							cs.Write(content, 0, content.Length);
+							cs.FlushFinalBlock();
 
-						File.WriteAllBytes(filePath, ms.ToArray());
+							File.WriteAllBytes(filePath, ms.ToArray());
+						}
 					}
 
 				}

@@ -111,9 +111,9 @@ namespace Server
                 GetPCInfos();
 
                 String Err = "[WFM][INFO]->Init Falid Config";
-                // The settings file can exist but fail to load. In that case ServerConfigOK stays
-                // true while the Set_ values remain at their defaults, and only a warning with
-                // code 505 is logged.
+                // The settings file can exist but fail to load. In that case ServerConfigOK turns
+                // false, the Set_ values remain at their defaults and a warning with code 505 is
+                // logged.
                 if (ServerConfigOK)
                 {
                     if (ClassFileManager.Instance.LoadAllFileSettingsReadNode())
@@ -138,6 +138,7 @@ namespace Server
                     else
                     {
                         // error
+                        ServerConfigOK = false;
                         ClassLogger.Instance.OutputConsoleAndFile(Err, 505, ConsoleColor.Yellow);
                     }
                 }

@@ -9,7 +9,7 @@ namespace Server
         {
             if (Msg != null)
             {
-                return Encoding.ASCII.GetBytes(Msg);
+                return Encoding.UTF8.GetBytes(Msg);
             }
             return null;
         }
@@ -18,7 +18,7 @@ namespace Server
         {
             if (Msg != null)
             {
-                return Encoding.Default.GetString(Msg);
+                return Encoding.UTF8.GetString(Msg);
             }
             return null;
         }
@@ -38,8 +38,8 @@ namespace Server
             }
 
             String name = System.IO.Path.GetFileName(FilePath);
-            byte[] name_bytes = Encoding.ASCII.GetBytes(name);
-            byte[] name_length_bytes_data = BitConverter.GetBytes(name.Length);
+            byte[] name_bytes = Encoding.UTF8.GetBytes(name);
+            byte[] name_length_bytes_data = BitConverter.GetBytes(name_bytes.Length);
 
             byte[] file_data = System.IO.File.ReadAllBytes(FilePath);
             byte[] data_length_bytes = BitConverter.GetBytes(file_data.Length);
@@ -79,7 +79,7 @@ namespace Server
             Array.Copy(FileBytes, loc_src, name_bytes, 0, nameLength);
             loc_src += nameLength;
             // convert bytes into name
-            String outFilePath = System.IO.Path.GetFileName(System.Text.Encoding.Default.GetString(name_bytes));
+            String outFilePath = System.IO.Path.GetFileName(System.Text.Encoding.UTF8.GetString(name_bytes));
             if (String.IsNullOrEmpty(outFilePath) || outFilePath == "." || outFilePath == "..")
             {
                 Console.WriteLine("ClassTCPPackets::saveFileBytes: Cannot save, invalid file name!");

@@ -150,6 +150,11 @@ namespace Server
             {
                 Console.WriteLine("Yeah! Wurst" + theMsg);
             }
+
+            tcpServer.stop();
+            tcpServer.destroy();
+            tcpClient.stop();
+            tcpClient.destroy();
         }
     }
 }
