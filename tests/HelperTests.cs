@@ -24,11 +24,13 @@ namespace Tests
         {
             string file = Path.Combine(_dir, "licence.xml");
             File.WriteAllText(file, "<ClassLicence><activ>true</activ></ClassLicence>");
-            ClassCrypto.Instance.Encrypt(file, "8bytekey");
+            Assert.True(ClassCrypto.Instance.Encrypt(file, "8bytekey"));
+            Assert.False(ClassCrypto.Instance.Encrypt(file, "a key that DES does not take"));
             Assert.DoesNotContain("ClassLicence", File.ReadAllText(file));
             Assert.Equal("<ClassLicence><activ>true</activ></ClassLicence>", ClassCrypto.Instance.DecryptAsSting(file, "8bytekey"));
             Assert.Null(ClassCrypto.Instance.DecryptAsSting(file, "a key that DES does not take"));
-            ClassCrypto.Instance.Decrypt(file, "8bytekey");
+            Assert.False(ClassCrypto.Instance.Decrypt(file, "otherkey"));
+            Assert.True(ClassCrypto.Instance.Decrypt(file, "8bytekey"));
             Assert.Equal("<ClassLicence><activ>true</activ></ClassLicence>", File.ReadAllText(file));
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", ClassCrypto.Instance.md5Crypt("abc"));
         }

@@ -48,6 +48,8 @@ namespace Tests
             stream.ListDevicePara.Add(_param("Height", "600"));
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamInitAndStart, stream).TranferJSONObj).StreamInitAndStartOK);
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamIsSarted, stream).TranferJSONObj).StreamIsStarted);
+            Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamStart, stream).TranferJSONObj).StreamStartOK);
+            Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamIsSarted, stream).TranferJSONObj).StreamIsStarted);
 
             stream.ListDevicePara = new List<ClassTCPStructureJSON_TF_DevicesParameter> { _param("Exposure", "72") };
             Assert.True(((ClassTCPStructureJSON_TF_Devices)_client.Request(PT.StreamParameterSet, stream).TranferJSONObj).StreamParameterSetOK);

@@ -49,6 +49,8 @@ namespace Tests
                 string html = File.ReadAllText(Path.Combine(work, "ScriptFunctions.html"));
                 Assert.Equal(ClassScriptInterface.getLUAFunctions().Length, html.Split("class=\"card\"").Length - 1);
                 Assert.Contains("<h2>IOAdd</h2>", html);
+                Assert.True(new ClassScriptDocGen("ScriptFunctions.html").generate(ClassScriptInterface.getLUAFunctions()));
+                File.Delete("ScriptFunctions.html");
 
                 Assert.True(Setup.WaitFor(() => File.Exists(Path.Combine(work, "server.log")) && File.ReadAllText(Path.Combine(work, "server.log")).Contains("List complete!")));
                 Thread.Sleep(1500);

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Server;
 using Xunit;
 
@@ -39,6 +41,27 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedSendsAreReportedAndDoNotBlockTheNextSend()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Socket sck = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            sck.Connect((IPEndPoint)listener.LocalEndpoint);
+            listener.AcceptSocket().Close();
+            listener.Stop();
+            ClassTCPConnection con = new ClassTCPConnection();
+            con.init("Server", sck);
+            byte[] data = new byte[100];
+            Task<bool> sends = Task.Run(() => Enumerable.Range(0, 20).All(i => { Thread.Sleep(20); return con.send(data, (char)ClassTCPConnection.MSG_TYPE.STRING, false); }));
+            Assert.True(sends.Wait(5000));
+            Assert.False(sends.Result);
+
+            con.destroy();
+            Assert.Throws<NullReferenceException>(() => con.send(data, (char)ClassTCPConnection.MSG_TYPE.STRING, false));
+            Assert.True(Task.Run(() => Assert.Throws<NullReferenceException>(() => con.send(data, (char)ClassTCPConnection.MSG_TYPE.STRING, false))).Wait(5000));
+        }
+
+        [Fact]
         public void ClientReconnectsWhileThereIsNoConnectionAndClosesAreSeen()
         {
             int port = Setup.FreePort();
@@ -63,6 +86,12 @@ namespace Tests
                 Assert.True(client.waitForConnect(5000));
                 Assert.True(client.sendString("Wurst", (type, msg) => ClassTCPPackets.parseMsg(msg) == "Hui!"));
                 Assert.Single(second.getConnections());
+                using (Socket raw = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { ReceiveTimeout = 5000 })
+                {
+                    raw.Connect(IPAddress.Loopback, port);
+                    raw.Send(BitConverter.GetBytes(-5).Concat(BitConverter.GetBytes((char)ClassTCPConnection.MSG_TYPE.STRING)).ToArray());
+                    Assert.Equal(0, raw.Receive(new byte[16]));
+                }
                 client.stop();
                 client.destroy();
                 Assert.True(Setup.WaitFor(() => second.getConnections().Length == 0));

@@ -35,7 +35,7 @@ namespace Genius
 		/// </summary>
 		/// <param name="filePath">file path</param>
 		/// <param name="key">pass code</param>
-		public void Encrypt(string filePath, string key)
+		public bool Encrypt(string filePath, string key)
 		{
 
 			try
@@ -56,6 +56,7 @@ namespace Genius
 							cs.FlushFinalBlock();
 
 							File.WriteAllBytes(filePath, ms.ToArray());
+							return true;
 						}
 					}
 				}
@@ -63,7 +64,7 @@ namespace Genius
 			catch (Exception ex)
 			{
 				Console.WriteLine("Exception: ClassCrypto.Encrypt |  " + ex, "ERROR");
-
+				return false;
 			}
 		}
 
@@ -72,7 +73,7 @@ namespace Genius
 		/// </summary>
 		/// <param name="filePath">file path</param>
 		/// <param name="key">pass code</param>
-		public void Decrypt(string filePath, string key)
+		public bool Decrypt(string filePath, string key)
 		{
 			try
 			{
@@ -92,6 +93,7 @@ namespace Genius
 							cs.FlushFinalBlock();
 
 							File.WriteAllBytes(filePath, ms.ToArray());
+							return true;
 						}
 					}
 
@@ -100,7 +102,7 @@ namespace Genius
 			catch (Exception ex)
 			{
 				Console.WriteLine("Exception: ClassCrypto.Decrypt |  " + ex, "ERROR");
-
+				return false;
 			}
 		}
 

@@ -122,7 +122,7 @@ namespace Server
 
             string strRet = null;
 
-            MD5 md5 = System.Security.Cryptography.MD5.Create();
+            using (MD5 md5 = System.Security.Cryptography.MD5.Create())
             using (var stream = File.OpenRead(FilePath))
             {
                 strRet = BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", "").ToLowerInvariant();

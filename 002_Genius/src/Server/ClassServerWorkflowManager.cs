@@ -54,6 +54,7 @@ namespace Server
         // Stream para
         private VCStreamCLI _vcstreamCLI;
         bool _Work_StreamTimeoutException_millisec_Thread;
+        Stopwatch _Work_StreamTimeoutStopWatch;
 
         //
         //
@@ -645,7 +646,7 @@ namespace Server
 
         /// <summary>
         /// Only starts an already initialised stream. If none exists, it returns false and logs the
-        /// result.
+        /// result. A running stream is stopped and started again.
         /// </summary>
         public bool StreamStart(string MulticastAddress, int Port)
         {
@@ -658,7 +659,6 @@ namespace Server
                 if (_vcstreamCLI != null && StreamIsStarted(null, null))
                 {
                     StreamStop();
-                    StreamDestroy();
                 }
 
                 if (_vcstreamCLI != null)
@@ -670,6 +670,7 @@ namespace Server
                         // so the timeout is measured from that moment.
                         stopWatch = new Stopwatch();
                         stopWatch.Start();
+                        _Work_StreamTimeoutStopWatch = stopWatch;
                         _Work_StreamTimeoutException_millisec_Thread = true;
                         //
                         //
@@ -681,8 +682,9 @@ namespace Server
                             if (GetCurrentStreamTimeOut() > 0)
                             {
                                 // StreamStop and StreamDestroy clear this flag, which ends the
-                                // loop when a stream is stopped from elsewhere.
-                                while (_Work_StreamTimeoutException_millisec_Thread == true)
+                                // loop when a stream is stopped from elsewhere; a later start
+                                // ends it too, as that start has its own stopwatch and watchdog.
+                                while (_Work_StreamTimeoutException_millisec_Thread == true && _Work_StreamTimeoutStopWatch == stopWatch)
                                 {
                                     // For example, with a timeout of 5000, the stream is stopped
                                     // and destroyed once more than 5 seconds have passed since
@@ -1182,7 +1184,7 @@ namespace Server
 
                 StreamWriter sw = null;
                 sw = File.CreateText(fp);
-                if (sw != null)
+                using (sw)
                 {
                     sw.WriteLine("#### IOs ####");
                     if (_ioList != null)

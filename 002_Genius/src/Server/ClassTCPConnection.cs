@@ -22,6 +22,7 @@ namespace Server
         private ManualResetEvent _signalAccept = new ManualResetEvent(false);
         private ManualResetEvent _signalSend = new ManualResetEvent(false);
         private Mutex _mtxSendFree = new Mutex();
+        private bool _sendOK = false;
         private List<byte> _bufferComplete = null;
         private int _msgSize = 0;
         private char _msgType = '\0';
@@ -141,20 +142,28 @@ namespace Server
         public bool send(byte[] Data, char MsgType, bool Async)
         {
             _mtxSendFree.WaitOne();
-            byte[] sizeData = BitConverter.GetBytes(Data.Length);
-            byte[] typeData = BitConverter.GetBytes(MsgType);
-            byte[] prepData = new byte[Data.Length + sizeData.Length + typeData.Length];
-            Array.Copy(sizeData, 0, prepData, 0, sizeData.Length);
-            Array.Copy(typeData, 0, prepData, sizeData.Length, typeData.Length);
-            Array.Copy(Data, 0, prepData, sizeData.Length+ typeData.Length, Data.Length);
-            _signalSend.Reset();
-            _sck.BeginSend(prepData, 0, prepData.Length, SocketFlags.None, new AsyncCallback(_sendCallback), this);
-            if (!Async)
+            try
             {
-                _signalSend.WaitOne();
+                byte[] sizeData = BitConverter.GetBytes(Data.Length);
+                byte[] typeData = BitConverter.GetBytes(MsgType);
+                byte[] prepData = new byte[Data.Length + sizeData.Length + typeData.Length];
+                Array.Copy(sizeData, 0, prepData, 0, sizeData.Length);
+                Array.Copy(typeData, 0, prepData, sizeData.Length, typeData.Length);
+                Array.Copy(Data, 0, prepData, sizeData.Length+ typeData.Length, Data.Length);
+                _signalSend.Reset();
+                // a synchronous send reports whether EndSend succeeded
+                _sendOK = Async;
+                _sck.BeginSend(prepData, 0, prepData.Length, SocketFlags.None, new AsyncCallback(_sendCallback), this);
+                if (!Async)
+                {
+                    _signalSend.WaitOne();
+                }
+                return _sendOK;
             }
-            _mtxSendFree.ReleaseMutex();
-            return true;
+            finally
+            {
+                _mtxSendFree.ReleaseMutex();
+            }
         }
 
         public bool isConnected()
@@ -172,11 +181,13 @@ namespace Server
             {
                 ClassTCPConnection con = (ClassTCPConnection)ar.AsyncState;
                 con._sck.EndSend(ar);
+                con._sendOK = true;
                 con._signalSend.Set();
             }
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                _signalSend.Set();
             }
         }
 
@@ -264,8 +275,8 @@ namespace Server
                             }
                         }
                     }
-                    con._signalAccept.Set();
                 }
+                con._signalAccept.Set();
             }
             catch (SocketException)
             {
@@ -279,7 +290,12 @@ namespace Server
             }
             catch (Exception e)
             {
+                // a broken message (such as a negative size) or a disposed socket also ends the connection
                 Console.WriteLine("ClassTCPConnection::_readCallback: Exception: " + e.ToString());
+                if (_observer != null)
+                {
+                    ThreadPool.QueueUserWorkItem((state) => _observer.onEventConnectionClosed(this));
+                }
             }
         }
     }

@@ -29,6 +29,9 @@ namespace Server
                     Thread.Sleep(stepMS);
                 }
             }
+            _mtxWaitCond.WaitOne();
+            _waitConditions.Remove(Cond);
+            _mtxWaitCond.ReleaseMutex();
             return false;
         }
 

@@ -53,7 +53,10 @@ namespace Server
 
         public ClassTCPConnection[] getConnections()
         {
-            return _connections.ToArray();
+            _mtxConOp.WaitOne();
+            ClassTCPConnection[] cons = _connections.ToArray();
+            _mtxConOp.ReleaseMutex();
+            return cons;
         }
 
         public bool start()
@@ -104,7 +107,9 @@ namespace Server
                 ClassTCPServer server = (ClassTCPServer)Result.AsyncState;
                 Socket clientSck = server._socketListener.EndAccept(Result);
                 ClassTCPConnection accConn = new ClassTCPConnection();
+                _mtxConOp.WaitOne();
                 _connections.Add(accConn);
+                _mtxConOp.ReleaseMutex();
                 accConn.init("Client" + _sckCntName.ToString(), clientSck);
                 accConn.setObserver(this);
                 accConn.start();
@@ -114,6 +119,7 @@ namespace Server
             catch (Exception e)
             {
                 Console.WriteLine("ClassTCPServer::_acceptCallback: Exception: " + e.ToString());
+                _signalAccept.Set();
             }
         }
 

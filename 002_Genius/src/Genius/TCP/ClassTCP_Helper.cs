@@ -315,9 +315,8 @@ namespace Genius.TCP
             try
             {
                 StringBuilder O = new StringBuilder();
-                // Only the lowest byte of the 4-byte header length at offset 10 is read, so
-                // headers longer than 255 characters are cut short.
-                int Lng = DataBuffer[10];
+                // The header length is the 4-byte value at offset 10.
+                int Lng = BitConverter.ToInt32(DataBuffer, 10);
                 for (int i = 0; i < Lng; i++)
                 {
                     // The header text starts at 14, which is the 10-byte frame header plus the

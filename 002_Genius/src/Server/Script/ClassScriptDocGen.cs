@@ -81,7 +81,7 @@ namespace Server.Script
             // Every ###card### marker in the body receives the full concatenated card list.
             tBody = tBody.Replace("###card###", tCards);
             
-            string dir = Path.GetDirectoryName(_filePath);
+            string dir = Path.GetDirectoryName(Path.GetFullPath(_filePath));
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);

@@ -751,11 +751,12 @@ namespace Server.Script
             float cx = 0;
             foreach (KeyValuePair<object, object> kvp in Tbl)
             {
-                // Non-Double entries do not toggle the pairing flag, so they are skipped without
-                // shifting the x/y alternation.
-                if (kvp.Value.GetType() == typeof(Double))
+                // Lua numbers arrive as Double or, for whole numbers, as Int64. Other entries do
+                // not toggle the pairing flag, so they are skipped without shifting the x/y
+                // alternation.
+                if (kvp.Value.GetType() == typeof(Double) || kvp.Value.GetType() == typeof(Int64))
                 {
-                    float val = Convert.ToSingle((Double)kvp.Value);
+                    float val = Convert.ToSingle(kvp.Value);
 
                     if (oddEvenFlag == false)
                     {
